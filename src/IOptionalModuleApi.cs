@@ -71,7 +71,7 @@ namespace Android.Gms.Common.Apis
 		static nint Validate (nint handle)
 		{
 			if (!global::Android.Runtime.JNIEnv.IsInstanceOf (handle, java_class_ref))
-				throw new global::System.InvalidCastException ($"Unable to convert instance of type '{global::Android.Runtime.JNIEnv.GetClassNameFromInstance (handle)}' to type 'com.google.android.gms.common.api.OptionalModuleApi'.");
+				throw new global::System.InvalidCastException ($"Unable to convert instance of type '{(global::Android.Runtime.JNIEnv.GetClassNameFromInstance (handle))}' to type 'com.google.android.gms.common.api.OptionalModuleApi'.");
 			return handle;
 		}
 
