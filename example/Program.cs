@@ -5,25 +5,23 @@ using Android.Runtime;
 
 var features = args.Select (a => a.Split (':')).Select (f => new Feature (f [0], long.Parse (f [1]))).ToArray ();
 string Show (Feature[] list) => string.Join (" ", list.Select (f => $"{f.Name} {f.Version}"));
+const string Method = "getOptionalFeatures", Signature = "()[Lcom/google/android/gms/common/Feature;";
 
 JNIEnv.DefineClass ("example/Module", ["com/google/android/gms/common/api/OptionalModuleApi"],
-	("getOptionalFeatures()[Lcom/google/android/gms/common/Feature;", (Func<nint, nint, nint>) ((env, self) => JNIEnv.NewArray (features))));
+	(Method + Signature, (Func<nint, nint, nint>) ((env, self) => JNIEnv.NewArray (features))));
 var module = Java.Lang.Object.GetObject<IOptionalModuleApi> (JNIEnv.NewObject ("example/Module"), JniHandleOwnership.TransferLocalRef)!;
 Console.WriteLine ($"job 1: {Show (module.GetOptionalFeatures ())}");
 
-var text = JNIEnv.NewObject ("java/lang/String", "text");
 try {
-	Java.Lang.Object.GetObject<IOptionalModuleApi> (text, JniHandleOwnership.DoNotTransfer);
+	Java.Lang.Object.GetObject<IOptionalModuleApi> (JNIEnv.NewObject ("java/lang/String", "text"), JniHandleOwnership.TransferLocalRef);
 } catch (InvalidCastException e) {
 	Console.WriteLine ($"job 2: {e.Message}");
 }
-JNIEnv.DeleteLocalRef (text);
 
 var managed = new Features (features);
 var cls = JNIEnv.GetObjectClass (managed.Handle);
-var method = JNIEnv.GetMethodID (cls, "getOptionalFeatures", "()[Lcom/google/android/gms/common/Feature;");
+var array = JNIEnv.CallObjectMethod (managed.Handle, JNIEnv.GetMethodID (cls, Method, Signature));
 JNIEnv.DeleteLocalRef (cls);
-var array = JNIEnv.CallObjectMethod (managed.Handle, method);
 Console.WriteLine ($"job 3: {Show ((Feature[]) JNIEnv.GetArray (array, JniHandleOwnership.TransferLocalRef, typeof (Feature)))}");
 
 module.Dispose ();
