@@ -72,6 +72,7 @@ namespace Android.Runtime
 			if (transfer != JniHandleOwnership.DoNotTransfer)
 				DeleteLocalRef (handle);
 		}
+
 		public static nint GetObjectClass (nint handle) => NewRef (Object (handle).Class);
 
 		public static bool IsInstanceOf (nint handle, nint classHandle)
