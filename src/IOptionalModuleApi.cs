@@ -89,7 +89,7 @@ namespace Android.Gms.Common.Apis
 		{
 			// The local class reference only lives for the current JNI frame, so it is promoted to
 			// a global one and the local one is freed.
-			IntPtr local_ref = JNIEnv.GetObjectClass (((global::Java.Lang.Object) this).Handle);
+			IntPtr local_ref = JNIEnv.GetObjectClass (this.Handle);
 			class_ref = JNIEnv.NewGlobalRef (local_ref);
 			JNIEnv.DeleteLocalRef (local_ref);
 		}
@@ -124,7 +124,7 @@ namespace Android.Gms.Common.Apis
 				id_getOptionalFeatures = JNIEnv.GetMethodID (class_ref, "getOptionalFeatures", "()[Lcom/google/android/gms/common/Feature;");
 			// TransferLocalRef lets the array conversion release the local reference the call
 			// returns.
-			return (global::Android.Gms.Common.Feature[]) JNIEnv.GetArray (JNIEnv.CallObjectMethod (((global::Java.Lang.Object) this).Handle, id_getOptionalFeatures), JniHandleOwnership.TransferLocalRef, typeof (global::Android.Gms.Common.Feature));
+			return (global::Android.Gms.Common.Feature[]) JNIEnv.GetArray (JNIEnv.CallObjectMethod (this.Handle, id_getOptionalFeatures), JniHandleOwnership.TransferLocalRef, typeof (global::Android.Gms.Common.Feature));
 		}
 
 	}
