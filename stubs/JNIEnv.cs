@@ -149,7 +149,7 @@ namespace Java.Lang
 			var bound = GetType ().GetInterfaces ().Where (i => i.IsDefined (typeof (RegisterAttribute)));
 			JNIEnv.DefineClass (name, bound.Select (i => i.GetCustomAttribute<RegisterAttribute> ()!.Name).ToArray (),
 				bound.SelectMany (i => i.GetMethods ().Select (m => Bind (i, m.GetCustomAttribute<RegisterAttribute> ()!))).ToArray ());
-			Handle = JNIEnv.NewRef (new JObj (JNIEnv.Class (name), null));
+			Handle = JNIEnv.NewObject (name);
 			peers [JNIEnv.Target (Handle)] = this;
 		}
 
