@@ -86,9 +86,11 @@ namespace Android.Runtime
 
 		public static nint GetMethodID (nint classHandle, string name, string signature)
 		{
-			_ = ((JClass) Target (classHandle)).Methods [name + signature];
-			methodIds.Add (name + signature);
-			return methodIds.Count;
+			var key = name + signature;
+			_ = ((JClass) Target (classHandle)).Methods [key];
+			if (!methodIds.Contains (key))
+				methodIds.Add (key);
+			return methodIds.IndexOf (key) + 1;
 		}
 
 		public static nint CallObjectMethod (nint handle, nint methodId)
